@@ -9,4 +9,14 @@ if ! command -v dotnet >/dev/null; then
 	exit 1
 fi
 
+# Debian packages: aapt and the Android framework resources for the resource build, the Dosis font
+# for the app's assets, openssl for the database stand-in's certificate.
+missing=()
+for pkg in aapt android-framework-res fonts-dosis openssl; do
+	dpkg -s "$pkg" >/dev/null 2>&1 || missing+=("$pkg")
+done
+if [ ${#missing[@]} -gt 0 ]; then
+	apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${missing[@]}"
+fi
+
 dotnet test JalsaVex.sln
