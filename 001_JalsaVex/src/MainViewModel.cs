@@ -54,6 +54,7 @@ namespace JalsaVex
             SearchAroundCommand = new MvxCommand(SearchAroundCommandhandler);
             ReCenterCommand = new MvxAsyncCommand(ReCenterCommandHandlerAsync);
             ReInstanceLocationService = new MvxCommand<ILocationService>(ReInstanceLocationServiceHandler);
+            TutorialCommand = new MvxCommand(TutorialCommandHandler);
 
             // viewModel map
             MenuViewModel = new MenuViewModel(poiService, uiService);
@@ -440,17 +441,17 @@ namespace JalsaVex
             {
                 switch (filter.Type)
                 {
-                    case UAType.SATISFAISANT:
-                        evaluationTypes.Add(EvaluationType.Satisfaisant);
+                    case UAType.NoteA:
+                        evaluationTypes.Add(EvaluationType.VeryGood);
                         break;
-                    case UAType.COMPLEMENT:
-                        evaluationTypes.Add(EvaluationType.Complement);
+                    case UAType.NoteB:
+                        evaluationTypes.Add(EvaluationType.Good);
                         break;
-                    case UAType.MAUVAIS:
-                        evaluationTypes.Add(EvaluationType.Mauvais);
+                    case UAType.NoteD:
+                        evaluationTypes.Add(EvaluationType.ToFixQuickly);
                         break;
-                    case UAType.MOYEN:
-                        evaluationTypes.Add(EvaluationType.Moyen);
+                    case UAType.NoteC:
+                        evaluationTypes.Add(EvaluationType.ToImprove);
                         break;
                 }
             }
@@ -464,14 +465,14 @@ namespace JalsaVex
                 if(evaluationTypes.Count > 0 && filters.Count > evaluationTypes.Count)
                 {
                     listFilter.AddRange(_savedPoISource.Where(x => 
-                        x.DisplayAs.Type != UAType.RESTAURANT && x.ShowOnMap 
+                        x.DisplayAs.Type != UAType.Restaurant && x.ShowOnMap 
                         && x.InspectedUnits.Any(i => i.Activities.Any(a => a.Contains(filterItem.TypeName)) && evaluationTypes.Any(ev => ev == i.Evaluation.Type)))
                         .ToList());
                     //pour les restaurants
-                    if(filterItem.Type == UAType.RESTAURANT)
+                    if(filterItem.Type == UAType.Restaurant)
                     {
                         listFilter.AddRange(_savedPoISource.Where(x => 
-                            x.InspectedUnits.Any(i => i.Type.Type == UAType.RESTAURANT && evaluationTypes.Any(ev => ev == i.Evaluation.Type)))
+                            x.InspectedUnits.Any(i => i.Type.Type == UAType.Restaurant && evaluationTypes.Any(ev => ev == i.Evaluation.Type)))
                             .ToList());
                     }
                 }
@@ -479,20 +480,20 @@ namespace JalsaVex
                 else if (evaluationTypes.Count == 0 && filters.Count > evaluationTypes.Count) // s'il n'y a pas d'évaluations sélectionnés mais des autres
                 {
                     listFilter.AddRange(_savedPoISource.Where(x => 
-                            x.DisplayAs.Type != UAType.RESTAURANT && x.ShowOnMap
+                            x.DisplayAs.Type != UAType.Restaurant && x.ShowOnMap
                             && x.InspectedUnits.Any(i => i.Activities.Any(a => a.Contains(filterItem.TypeName))))
                             .ToList());
                     //pour les restaurants
-                    if (filterItem.Type == UAType.RESTAURANT)
+                    if (filterItem.Type == UAType.Restaurant)
                     {
-                        listFilter.AddRange(_savedPoISource.Where(x => x.InspectedUnits.Any(i => i.Type.Type == UAType.RESTAURANT))
+                        listFilter.AddRange(_savedPoISource.Where(x => x.InspectedUnits.Any(i => i.Type.Type == UAType.Restaurant))
                             .ToList());
                     }
                 }
                 // s'il y a des évaluations sélectionnés et toute les évaluations sont sélectionnés
                 else if(evaluationTypes.Count > 0 && filters.Count == evaluationTypes.Count)
                 {
-                    listFilter.AddRange(_savedPoISource.Where(poi => poi.DisplayAs.Type != UAType.RESTAURANT && poi.ShowOnMap
+                    listFilter.AddRange(_savedPoISource.Where(poi => poi.DisplayAs.Type != UAType.Restaurant && poi.ShowOnMap
                                         && poi.InspectedUnits.Any(i => evaluationTypes.Any(ev => ev == i.Evaluation.Type)))
                                         .ToList()); 
                 }
@@ -701,13 +702,13 @@ namespace JalsaVex
             foreach (var filterItem in filters)
             {
                 listFilter.AddRange(_savedPoISource.Where(x =>
-                    x.DisplayAs.Type != UAType.RESTAURANT
+                    x.DisplayAs.Type != UAType.Restaurant
                     && x.ShowOnMap
                     && x.InspectedUnits.Any(i => i.Activities.Any(a => a.Contains(filterItem.TypeName)))).ToList());
                 //pour les restaurants
-                if (filterItem.Type == UAType.RESTAURANT)
+                if (filterItem.Type == UAType.Restaurant)
                 {
-                    listFilter.AddRange(_savedPoISource.Where(x => x.InspectedUnits.Any(i => i.Type.Type == UAType.RESTAURANT))
+                    listFilter.AddRange(_savedPoISource.Where(x => x.InspectedUnits.Any(i => i.Type.Type == UAType.Restaurant))
                         .ToList());
                 }
             }
@@ -762,17 +763,17 @@ namespace JalsaVex
             {
                 switch (filter.Type)
                 {
-                    case UAType.SATISFAISANT:
-                        evaluationTypes.Add(EvaluationType.Satisfaisant);
+                    case UAType.NoteA:
+                        evaluationTypes.Add(EvaluationType.VeryGood);
                         break;
-                    case UAType.COMPLEMENT:
-                        evaluationTypes.Add(EvaluationType.Complement);
+                    case UAType.NoteB:
+                        evaluationTypes.Add(EvaluationType.Good);
                         break;
-                    case UAType.MAUVAIS:
-                        evaluationTypes.Add(EvaluationType.Mauvais);
+                    case UAType.NoteD:
+                        evaluationTypes.Add(EvaluationType.ToFixQuickly);
                         break;
-                    case UAType.MOYEN:
-                        evaluationTypes.Add(EvaluationType.Moyen);
+                    case UAType.NoteC:
+                        evaluationTypes.Add(EvaluationType.ToImprove);
                         break;
                 }
             }
@@ -783,14 +784,14 @@ namespace JalsaVex
                 if (evaluationTypes.Count > 0 && filters.Count > evaluationTypes.Count)
                 {
                     listFilter.AddRange(_savedPoISource.Where(x =>
-                        x.DisplayAs.Type != UAType.RESTAURANT && x.ShowOnMap
+                        x.DisplayAs.Type != UAType.Restaurant && x.ShowOnMap
                         && x.InspectedUnits.Any(i => i.Activities.Any(a => a.Contains(filterItem.TypeName)) && evaluationTypes.Any(ev => ev == i.Evaluation.Type)))
                         .ToList());
                     //pour les restaurants
-                    if (filterItem.Type == UAType.RESTAURANT)
+                    if (filterItem.Type == UAType.Restaurant)
                     {
                         listFilter.AddRange(_savedPoISource.Where(x =>
-                            x.InspectedUnits.Any(i => i.Type.Type == UAType.RESTAURANT && evaluationTypes.Any(ev => ev == i.Evaluation.Type)))
+                            x.InspectedUnits.Any(i => i.Type.Type == UAType.Restaurant && evaluationTypes.Any(ev => ev == i.Evaluation.Type)))
                             .ToList());
                     }
                 }
@@ -798,20 +799,20 @@ namespace JalsaVex
                 else if (evaluationTypes.Count == 0 && filters.Count > evaluationTypes.Count) // s'il n'y a pas d'évaluations sélectionnés mais des autres
                 {
                     listFilter.AddRange(_savedPoISource.Where(x =>
-                            x.DisplayAs.Type != UAType.RESTAURANT && x.ShowOnMap
+                            x.DisplayAs.Type != UAType.Restaurant && x.ShowOnMap
                             && x.InspectedUnits.Any(i => i.Activities.Any(a => a.Contains(filterItem.TypeName))))
                             .ToList());
                     //pour les restaurants
-                    if (filterItem.Type == UAType.RESTAURANT)
+                    if (filterItem.Type == UAType.Restaurant)
                     {
-                        listFilter.AddRange(_savedPoISource.Where(x => x.InspectedUnits.Any(i => i.Type.Type == UAType.RESTAURANT))
+                        listFilter.AddRange(_savedPoISource.Where(x => x.InspectedUnits.Any(i => i.Type.Type == UAType.Restaurant))
                             .ToList());
                     }
                 }
                 // s'il y a des évaluations sélectionnés et toute les évaluations sont sélectionnés
                 else if (evaluationTypes.Count > 0 && filters.Count == evaluationTypes.Count)
                 {
-                    listFilter.AddRange(_savedPoISource.Where(poi => poi.DisplayAs.Type != UAType.RESTAURANT && poi.ShowOnMap
+                    listFilter.AddRange(_savedPoISource.Where(poi => poi.DisplayAs.Type != UAType.Restaurant && poi.ShowOnMap
                                         && poi.InspectedUnits.Any(i => evaluationTypes.Any(ev => ev == i.Evaluation.Type)))
                                         .ToList());
                 }
@@ -857,7 +858,7 @@ namespace JalsaVex
         /// </summary>
         private UATypeDefinition ChangeIconFilter(POI item)
         {
-            if (!item.InspectedUnits.All(x => x.Type.Type == UAType.RESTAURANT))
+            if (!item.InspectedUnits.All(x => x.Type.Type == UAType.Restaurant))
             {
                 var activityUnit = ApplyFilters(item.InspectedUnits.Select(velo => new ActivityUnit(velo)).ToList());
                 
@@ -874,7 +875,7 @@ namespace JalsaVex
                         return new UATypeDefinition()
                         {
                             Name = "Multi activité",
-                            Type = UAType.MULTIACTIVITE
+                            Type = UAType.Various
                         };
                     }
                 }
@@ -935,7 +936,7 @@ namespace JalsaVex
 
         /// <summary>
         /// Removes from items, in place, every unit not matched by the filters, and returns the
-        /// same list. MULTIACTIVITE units are kept if any filter TypeName appears in their
+        /// same list. Various units are kept if any filter TypeName appears in their
         /// Activities. Other units are kept if their type is a selected filter, or if only ratings
         /// are selected (nbEval equals filters.Count).
         /// </summary>
@@ -951,10 +952,10 @@ namespace JalsaVex
             int nbEval = 0;
             foreach (var item in filters)
             {
-                if (item.Type == UAType.SATISFAISANT ||
-                    item.Type == UAType.COMPLEMENT ||
-                    item.Type == UAType.MOYEN ||
-                    item.Type == UAType.MAUVAIS)
+                if (item.Type == UAType.NoteA ||
+                    item.Type == UAType.NoteB ||
+                    item.Type == UAType.NoteC ||
+                    item.Type == UAType.NoteD)
                 {
                     nbEval++;
                 }
@@ -964,7 +965,7 @@ namespace JalsaVex
             for (int i = 0; i < nbItem; i++)
             {
                 var current = items.ElementAt(i);
-                if (current.Type.Type == UAType.MULTIACTIVITE)
+                if (current.Type.Type == UAType.Various)
                 {
                     if (filters.All(f => !current.Activities.Contains(f.TypeName)))
                     {

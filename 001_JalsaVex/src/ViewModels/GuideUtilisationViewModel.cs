@@ -19,6 +19,12 @@ namespace JalsaVex.ViewModels
 
         public GuideUtilisationViewModel(IPoiService poiService, IUIService uiService) : base(poiService, uiService)
         {
+            BackCommand = new MvxCommand(BackCommandHandler);
+        }
+
+        private void BackCommandHandler()
+        {
+            Close(this);
         }
     }
 }

@@ -268,7 +268,7 @@ namespace JalsaVex.ViewModels
         {
             // The search fields and scroll offset go along with the activity so the summary screen
             // carries the state of this search.
-            ShowViewModel<SummaryViewModel>(new { activity = activity, verticalScroll = _verticalScroll, agreement = _agreement, name = _name, zip = _zip, city = _city });
+            ShowViewModel<SummaryViewModel>(new { jsonActivity = activity, verticalScroll = _verticalScroll, agreement = _agreement, name = _name, zip = _zip, city = _city });
         }
 
         protected static void ShowViewModel<T>(object parameter) where T : IMvxViewModel

@@ -1,0 +1,9 @@
+namespace JalsaVex.Services
+{
+    public class Position
+    {
+        public double Latitude { get; set; }
+
+        public double Longitude { get; set; }
+    }
+}
