@@ -3,7 +3,6 @@ using System;
 using Android.App;
 using Android.OS;
 using Android.Runtime;
-using MvvmCross.Droid.Support.V7.AppCompat;
 using System.Net.Http;
 using Android.Gms.Analytics;
 using Android.Content;

@@ -5,7 +5,7 @@ using Android.Content;
 using Android.Content.PM;
 using Android.Graphics;
 using Android.Gms.Analytics;
-using Android.Gms.Analytics.HitBuilders;
+using static Android.Gms.Analytics.HitBuilders;
 using Android.OS;
 using Android.Text;
 using Android.Views;

@@ -9,7 +9,6 @@ using Android.Views;
 using Android.Widget;
 using JalsaVex.DesignModels;
 using JalsaVex.Interfaces;
-using Android.Support.V7.App;
 using System.Linq;
 using JalsaVex.Droid.Interfaces;
 using Android.Graphics;
@@ -186,23 +185,23 @@ namespace JalsaVex.Droid.Views
             // The order of this list defines the meaning of each index in the states array.
             var types = new List<UAType>()
             {
-                UAType.RESTAURANT,
-                UAType.RESTYPE_RESTAURATION,
-                UAType.RESTYPE_TNGAVECTRAITEUR,
-                UAType.RESTYPE_TNGSANSTRAITEUR,
-                UAType.RESTYPE_TPCOMPLET,
-                UAType.COMMERCE,
-                UAType.RESTFLAG_GLACIERE,
-                UAType.RESTYPE_BOULANGERIE,
-                UAType.RESTYPE_FROMAGERIE,
-                UAType.RESTYPE_TDAC,
-                UAType.RESTYPE_SUPERETTE,
-                UAType.RESTYPE_TRADITIONNEL,
-                UAType.RESTYPE_VENTEAEMP,
-                UAType.NOTE_A,
-                UAType.NOTE_B,
-                UAType.NOTE_C,
-                UAType.NOTE_D
+                UAType.Restaurant,
+                UAType.CollectiveCatering,
+                UAType.Delicatessen,
+                UAType.Butchery,
+                UAType.Chocolate,
+                UAType.Glacier,
+                UAType.Bakery,
+                UAType.CheeseDairy,
+                UAType.GeneralGrocery,
+                UAType.Primeur,
+                UAType.Supermarket,
+                UAType.Fishmonger,
+                UAType.ProductionTransformation,
+                UAType.NoteA,
+                UAType.NoteB,
+                UAType.NoteC,
+                UAType.NoteD
             };
 
             int i = 0;
@@ -279,37 +278,37 @@ namespace JalsaVex.Droid.Views
             }
             // Single throws if a type is missing from filters or appears twice, so each of these
             // types must be present exactly once.
-            var item_filter = filters.Single(x => x.Type == UAType.RESTAURANT);
+            var item_filter = filters.Single(x => x.Type == UAType.Restaurant);
             restaurant.Checked = item_filter.IsSelected;
-            item_filter = filters.Single(x => x.Type == UAType.RESTYPE_RESTAURATION);
+            item_filter = filters.Single(x => x.Type == UAType.CollectiveCatering);
             restauration.Checked = item_filter.IsSelected;
-            item_filter = filters.Single(x => x.Type == UAType.RESTYPE_TNGAVECTRAITEUR);
+            item_filter = filters.Single(x => x.Type == UAType.Delicatessen);
             traiteur.Checked = item_filter.IsSelected;
-            item_filter = filters.Single(x => x.Type == UAType.RESTYPE_TNGSANSTRAITEUR);
+            item_filter = filters.Single(x => x.Type == UAType.Butchery);
             charcuterie.Checked = item_filter.IsSelected;
-            item_filter = filters.Single(x => x.Type == UAType.RESTYPE_TPCOMPLET);
+            item_filter = filters.Single(x => x.Type == UAType.Chocolate);
             chocolatier.Checked = item_filter.IsSelected;
-            item_filter = filters.Single(x => x.Type == UAType.COMMERCE);
+            item_filter = filters.Single(x => x.Type == UAType.Glacier);
             glacier.Checked = item_filter.IsSelected;
-            item_filter = filters.Single(x => x.Type == UAType.RESTFLAG_GLACIERE);
+            item_filter = filters.Single(x => x.Type == UAType.Bakery);
             boulangerie.Checked = item_filter.IsSelected;
-            item_filter = filters.Single(x => x.Type == UAType.RESTYPE_BOULANGERIE);
+            item_filter = filters.Single(x => x.Type == UAType.CheeseDairy);
             fromagerie.Checked = item_filter.IsSelected;
-            item_filter = filters.Single(x => x.Type == UAType.RESTYPE_FROMAGERIE);
+            item_filter = filters.Single(x => x.Type == UAType.GeneralGrocery);
             alimentation.Checked = item_filter.IsSelected;
-            item_filter = filters.Single(x => x.Type == UAType.RESTYPE_TDAC);
+            item_filter = filters.Single(x => x.Type == UAType.Primeur);
             primeur.Checked = item_filter.IsSelected;
-            item_filter = filters.Single(x => x.Type == UAType.RESTYPE_SUPERETTE);
+            item_filter = filters.Single(x => x.Type == UAType.Supermarket);
             supermarche.Checked = item_filter.IsSelected;
-            item_filter = filters.Single(x => x.Type == UAType.RESTYPE_TRADITIONNEL);
+            item_filter = filters.Single(x => x.Type == UAType.Fishmonger);
             poissonerie.Checked = item_filter.IsSelected;
-            item_filter = filters.Single(x => x.Type == UAType.NOTE_A);
+            item_filter = filters.Single(x => x.Type == UAType.NoteA);
             note_a.Checked = item_filter.IsSelected;
-            item_filter = filters.Single(x => x.Type == UAType.NOTE_B);
+            item_filter = filters.Single(x => x.Type == UAType.NoteB);
             note_b.Checked = item_filter.IsSelected;
-            item_filter = filters.Single(x => x.Type == UAType.NOTE_C);
+            item_filter = filters.Single(x => x.Type == UAType.NoteC);
             note_c.Checked = item_filter.IsSelected;
-            item_filter = filters.Single(x => x.Type == UAType.NOTE_D);
+            item_filter = filters.Single(x => x.Type == UAType.NoteD);
             note_d.Checked = item_filter.IsSelected;
 
             foreach (var item in filters)
@@ -325,112 +324,112 @@ namespace JalsaVex.Droid.Views
         /// </summary>
         private void HandlePoissonerie(object sender, CompoundButton.CheckedChangeEventArgs e)
         {
-            var item = filters.Single(x => x.Type == UAType.RESTYPE_TRADITIONNEL);
+            var item = filters.Single(x => x.Type == UAType.Fishmonger);
             item.IsSelected = !item.IsSelected;
             SelectionTextChange();
         }
 
         private void HandleSupermarche(object sender, CompoundButton.CheckedChangeEventArgs e)
         {
-            var item = filters.Single(x => x.Type == UAType.RESTYPE_SUPERETTE);
+            var item = filters.Single(x => x.Type == UAType.Supermarket);
             item.IsSelected = !item.IsSelected;
             SelectionTextChange();
         }
 
         private void HandlePrimeur(object sender, CompoundButton.CheckedChangeEventArgs e)
         {
-            var item = filters.Single(x => x.Type == UAType.RESTYPE_TDAC);
+            var item = filters.Single(x => x.Type == UAType.Primeur);
             item.IsSelected = !item.IsSelected;
             SelectionTextChange();
         }
 
         private void HandleAlimentation(object sender, CompoundButton.CheckedChangeEventArgs e)
         {
-            var item = filters.Single(x => x.Type == UAType.RESTYPE_FROMAGERIE);
+            var item = filters.Single(x => x.Type == UAType.GeneralGrocery);
             item.IsSelected = !item.IsSelected;
             SelectionTextChange();
         }
 
         private void HandleFromagerie(object sender, CompoundButton.CheckedChangeEventArgs e)
         {
-            var item = filters.Single(x => x.Type == UAType.RESTYPE_BOULANGERIE);
+            var item = filters.Single(x => x.Type == UAType.CheeseDairy);
             item.IsSelected = !item.IsSelected;
             SelectionTextChange();
         }
 
         private void HandleBoulangerie(object sender, CompoundButton.CheckedChangeEventArgs e)
         {
-            var item = filters.Single(x => x.Type == UAType.RESTFLAG_GLACIERE);
+            var item = filters.Single(x => x.Type == UAType.Bakery);
             item.IsSelected = !item.IsSelected;
             SelectionTextChange();
         }
 
         private void HandleGlacier(object sender, CompoundButton.CheckedChangeEventArgs e)
         {
-            var item = filters.Single(x => x.Type == UAType.COMMERCE);
+            var item = filters.Single(x => x.Type == UAType.Glacier);
             item.IsSelected = !item.IsSelected;
             SelectionTextChange();
         }
 
         private void HandleChocolatier(object sender, CompoundButton.CheckedChangeEventArgs e)
         {
-            var item = filters.Single(x => x.Type == UAType.RESTYPE_TPCOMPLET);
+            var item = filters.Single(x => x.Type == UAType.Chocolate);
             item.IsSelected = !item.IsSelected;
             SelectionTextChange();
         }
 
         private void HandleCharcuterie(object sender, CompoundButton.CheckedChangeEventArgs e)
         {
-            var item = filters.Single(x => x.Type == UAType.RESTYPE_TNGSANSTRAITEUR);
+            var item = filters.Single(x => x.Type == UAType.Butchery);
             item.IsSelected = !item.IsSelected;
             SelectionTextChange();
         }
 
         private void HandleTraiteur(object sender, CompoundButton.CheckedChangeEventArgs e)
         {
-            var item = filters.Single(x => x.Type == UAType.RESTYPE_TNGAVECTRAITEUR);
+            var item = filters.Single(x => x.Type == UAType.Delicatessen);
             item.IsSelected = !item.IsSelected;
             SelectionTextChange();
         }
 
         private void HandleRestauration(object sender, CompoundButton.CheckedChangeEventArgs e)
         {
-            var item = filters.Single(x => x.Type == UAType.RESTYPE_RESTAURATION);
+            var item = filters.Single(x => x.Type == UAType.CollectiveCatering);
             item.IsSelected = !item.IsSelected;
             SelectionTextChange();
         }
 
         private void HandleRestaurant(object sender, CompoundButton.CheckedChangeEventArgs e)
         {
-            var item = filters.Single(x => x.Type == UAType.RESTAURANT);
+            var item = filters.Single(x => x.Type == UAType.Restaurant);
             item.IsSelected = !item.IsSelected;
             SelectionTextChange();
         }
 
         private void HandleNoteA(object sender, CompoundButton.CheckedChangeEventArgs e)
         {
-            var item = filters.Single(x => x.Type == UAType.NOTE_A);
+            var item = filters.Single(x => x.Type == UAType.NoteA);
             item.IsSelected = !item.IsSelected;
             SelectionTextChange();
         }
 
         private void HandleNoteB(object sender, CompoundButton.CheckedChangeEventArgs e)
         {
-            var item = filters.Single(x => x.Type == UAType.NOTE_B);
+            var item = filters.Single(x => x.Type == UAType.NoteB);
             item.IsSelected = !item.IsSelected;
             SelectionTextChange();
         }
 
         private void HandleNoteC(object sender, CompoundButton.CheckedChangeEventArgs e)
         {
-            var item = filters.Single(x => x.Type == UAType.NOTE_C);
+            var item = filters.Single(x => x.Type == UAType.NoteC);
             item.IsSelected = !item.IsSelected;
             SelectionTextChange();
         }
 
         private void HandleNoteD(object sender, CompoundButton.CheckedChangeEventArgs e)
         {
-            var item = filters.Single(x => x.Type == UAType.NOTE_D);
+            var item = filters.Single(x => x.Type == UAType.NoteD);
             item.IsSelected = !item.IsSelected;
             SelectionTextChange();
         }

@@ -1,5 +1,4 @@
 using Android.App;
-using JalsaVex.Models;
 using JalsaVex.ViewModels;
 using JalsaVex.Helpers;
 using Android.Widget;

@@ -10,11 +10,10 @@ using Android.Content;
 using Android.Content.PM;
 using Android.Graphics;
 using Android.Gms.Analytics;
-using Android.Gms.Analytics.HitBuilders;
+using static Android.Gms.Analytics.HitBuilders;
 using Android.Net;
 using Android.OS;
 using Android.Support.V7.Widget;
-using Android.Support.V7.Widget.Helper;
 using Android.Util;
 using Android.Views;
 using Android.Views.InputMethods;
@@ -23,7 +22,6 @@ using Android.Widget;
 using JalsaVex.Helpers;
 using JalsaVex.ViewModels;
 using JalsaVexModel;
-using MvvmCross.Binding.BindingContext;
 using MvvmCross.Droid.Views;
 
 namespace JalsaVex.Droid.Views
@@ -556,8 +554,7 @@ namespace JalsaVex.Droid.Views
             {
                 intent.PutExtra("UaCode", activity.UACode);
             }
-            // GetImage and GetIcon return -1 for a type they don't map, and that -1 is passed on
-            // as a resource id.
+            // GetImage and GetIcon give the drawables of each of the model's activity types.
             intent.PutExtra("Image", GetImage(activity.Type.Type));
             intent.PutExtra("Icon", GetIcon(activity.Type.Type));
             if (activity.Name == null)
@@ -604,8 +601,8 @@ namespace JalsaVex.Droid.Views
             {
                 intent.PutExtra("Activités", activity.Activities.ToArray());
             }
-            // The rating is sent as 1 for Excellent, 2 for Improving, 3 for Injunction and 4 for
-            // Closure, or -1 for any other value. The displayed wording goes separately as
+            // The rating is sent as 1 for VeryGood, 2 for Good, 3 for ToImprove and 4 for
+            // ToFixQuickly, or -1 for any other value. The displayed wording goes separately as
             // NoteText.
             intent.PutExtra("Note", GetNote(activity.Evaluation.Type));
             intent.PutExtra("NoteText", activity.Evaluation.Name);
@@ -622,34 +619,34 @@ namespace JalsaVex.Droid.Views
         {
             switch (type)
             {
-                case UAType.Manufacture:
+                case UAType.ProductionTransformation:
                     return Resource.Drawable.heroImageMA;
                 case UAType.Supermarket:
                     return Resource.Drawable.heroImageSupermarket;
-                case UAType.Store:
+                case UAType.Various:
                     return Resource.Drawable.heroImageMagasin;
-                case UAType.Grocery:
+                case UAType.GeneralGrocery:
                     return Resource.Drawable.heroImageEpicerie;
-                case UAType.WholesaleMarket:
+                case UAType.Primeur:
                     return Resource.Drawable.heroImageMIN;
                 case UAType.Restaurant:
                     return Resource.Drawable.heroImageRestaurants;
-                case UAType.Cafeteria:
+                case UAType.CollectiveCatering:
                     return Resource.Drawable.heroImageCantines;
-                case UAType.Shipper:
-                    return Resource.Drawable.heroImageEntrepot;
-                case UAType.Abattoir:
-                    return Resource.Drawable.heroImageAbattoir;
-                case UAType.Carrier:
-                    return Resource.Drawable.heroImageTransporteur;
-                case UAType.OperationHow:
-                    return Resource.Drawable.heroImageTransporteurForains;
-                case UAType.Haulier:
-                    return Resource.Drawable.heroImageTransporteurDeMarchandise;
-                case UAType.Human:
-                    return Resource.Drawable.heroImageAliments;
-                case UAType.AnimalFeed:
-                    return Resource.Drawable.heroImageAlimentationAnimal;
+                case UAType.Bakery:
+                    return Resource.Drawable.heroImageBakery;
+                case UAType.Butchery:
+                    return Resource.Drawable.heroImageButchery;
+                case UAType.Fishmonger:
+                    return Resource.Drawable.heroImageFishmonger;
+                case UAType.CheeseDairy:
+                    return Resource.Drawable.heroImageCheeseDairy;
+                case UAType.Delicatessen:
+                    return Resource.Drawable.heroImageDelicatessen;
+                case UAType.Glacier:
+                    return Resource.Drawable.heroImageGlacier;
+                case UAType.Chocolate:
+                    return Resource.Drawable.heroImageChocolate;
                 default:
                     return -1;
             }
@@ -659,17 +656,17 @@ namespace JalsaVex.Droid.Views
         /// Turns the evaluation into the numeric code the detail screen reads. Returns -1 for any
         /// value outside the four listed.
         /// </summary>
-        private int GetNote(EvaluationType note)
+        internal static int GetNote(EvaluationType note)
         {
             switch (note)
             {
-                case EvaluationType.Excellent:
+                case EvaluationType.VeryGood:
                     return 1;
-                case EvaluationType.Improving:
+                case EvaluationType.Good:
                     return 2;
-                case EvaluationType.Injunction:
+                case EvaluationType.ToImprove:
                     return 3;
-                case EvaluationType.Closure:
+                case EvaluationType.ToFixQuickly:
                     return 4;
                 default:
                     return -1;
@@ -680,38 +677,38 @@ namespace JalsaVex.Droid.Views
         /// Maps each business type to its round icon drawable. Returns -1 when the type has no case
         /// here.
         /// </summary>
-        private int GetIcon(UAType type)
+        internal static int GetIcon(UAType type)
         {
             switch (type)
             {
-                case UAType.Manufacture:
+                case UAType.ProductionTransformation:
                     return Resource.Drawable.round_icon_fabriques;
                 case UAType.Supermarket:
                     return Resource.Drawable.round_icon_supermarches;
-                case UAType.Store:
+                case UAType.Various:
                     return Resource.Drawable.round_icon_magasins;
-                case UAType.Grocery:
+                case UAType.GeneralGrocery:
                     return Resource.Drawable.round_icon_epiceries;
-                case UAType.WholesaleMarket:
+                case UAType.Primeur:
                     return Resource.Drawable.round_icon_marches;
                 case UAType.Restaurant:
                     return Resource.Drawable.round_icon_restaurants;
-                case UAType.Cafeteria:
+                case UAType.CollectiveCatering:
                     return Resource.Drawable.round_icon_cantines;
-                case UAType.Shipper:
-                    return Resource.Drawable.round_icon_entrepots;
-                case UAType.Abattoir:
-                    return Resource.Drawable.round_icon_abattoirs;
-                case UAType.Carrier:
-                    return Resource.Drawable.round_icon_transporteurs;
-                case UAType.OperationHow:
-                    return Resource.Drawable.round_icon_transporteurs_forains;
-                case UAType.Haulier:
-                    return Resource.Drawable.round_icon_transporteurs_de_marchandise;
-                case UAType.Human:
-                    return Resource.Drawable.round_icon_des_aliments;
-                case UAType.AnimalFeed:
-                    return Resource.Drawable.round_icon_archive;
+                case UAType.Bakery:
+                    return Resource.Drawable.round_icon_bakery;
+                case UAType.Butchery:
+                    return Resource.Drawable.round_icon_butchery;
+                case UAType.Fishmonger:
+                    return Resource.Drawable.round_icon_fishmonger;
+                case UAType.CheeseDairy:
+                    return Resource.Drawable.round_icon_cheese_dairy;
+                case UAType.Delicatessen:
+                    return Resource.Drawable.round_icon_delicatessen;
+                case UAType.Glacier:
+                    return Resource.Drawable.round_icon_glacier;
+                case UAType.Chocolate:
+                    return Resource.Drawable.round_icon_chocolate;
                 default:
                     return -1;
             }

@@ -8,7 +8,6 @@ using JalsaVex.Helpers;
 using Android.Content;
 using Android.Graphics;
 using Android.Support.V4.Content;
-using Java.Util;
 
 namespace JalsaVex.Droid.Views
 {
