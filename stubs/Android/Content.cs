@@ -84,6 +84,10 @@ namespace Android.Content.Res
     public class Resources
     {
         public Configuration Configuration { get; } = new Configuration();
+        public Android.Util.DisplayMetrics DisplayMetrics { get; } = new Android.Util.DisplayMetrics();
+
+        // The app's resource of that type and name.
+        public int GetIdentifier(string name, string defType, string defPackage) => Phone.Id(defType, name);
 
         public class NotFoundException : Exception
         {

@@ -254,6 +254,12 @@ namespace Android.Util
 {
     public enum ComplexUnitType { Px = 0 }
 
+    // The device's screen: two pixels a dp.
+    public class DisplayMetrics
+    {
+        public float Density => 2f;
+    }
+
     // Errors show on the device's screen; debug lines go to its standard error, as a logcat.
     public static class Log
     {
