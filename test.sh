@@ -19,25 +19,7 @@ if [ ${#missing[@]} -gt 0 ]; then
 	apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${missing[@]}"
 fi
 
-# The database stand-in (stubs/cosmosdb): reuse one already serving port 8081, else start it here
-# and stop it by its process id when the script ends, whatever the tests did.
-db=stubs/cosmosdb
-export SSL_CERT_FILE="$PWD/$db/cert/ca-bundle.crt"
-if ! (exec 3<>/dev/tcp/127.0.0.1/8081) 2>/dev/null; then
-	[ -d "$db/node_modules" ] || (cd "$db" && npm ci --no-audit --no-fund)
-	db_log=$(mktemp)
-	node "$db/start.js" >"$db_log" 2>&1 &
-	db_pid=$!
-	trap 'kill "$db_pid" 2>/dev/null; rm -f "$db_log"' EXIT
-	for _ in $(seq 60); do
-		grep -q "stand-in ready" "$db_log" || ! kill -0 "$db_pid" 2>/dev/null && break
-		sleep 1
-	done
-	if ! grep -q "stand-in ready" "$db_log"; then
-		echo "test.sh: the database stand-in (node $db/start.js) did not get ready:" >&2
-		cat "$db_log" >&2
-		exit 1
-	fi
-fi
+# The database stand-in, started for the tests and stopped after them.
+. stubs/cosmosdb/serve.sh
 
 dotnet test JalsaVex.sln
