@@ -308,5 +308,21 @@ namespace JalsaVex.Tests
 			Assert.Equal(recent, OldControls.MaskOldControl(recent));
 			Assert.Equal("Contrôle dépassé", OldControls.MaskOldControl("Dernier contrôle : " + yearAgo.AddDays(-1).ToString("dd/MM/yyyy")));
 		}
+
+		[Fact]
+		public void SummaryActivityFlattensIntoStringPairs()
+		{
+			var unit = new UnitOfActivity
+			{
+				Name = "Le Café", UACode = "UA1", AuditedAt = new DateTimeOffset(2016, 3, 5, 0, 0, 0, TimeSpan.Zero),
+				Activities = new[] { "Restaurant", "Traiteur" },
+				Evaluation = new Evaluation { Type = EvaluationType.Good, Name = "Satisfaisant" }
+			};
+			var dict = new Business.SummaryActivity(unit, null, "cafe", null, null).ToSimplePropertyDictionary();
+			Assert.Equal("05/03/2016", dict["AuditedAt"]);
+			Assert.Equal("Good", dict["Evaluation.Type"]);
+			Assert.Equal("Traiteur", dict["Activities[1]"]);
+			Assert.Equal("Le Café", dict["Name"]);
+		}
 	}
 }
