@@ -35,10 +35,6 @@ namespace Android.App
         }
 
         public static Context Context { get; private set; }
-
-        public virtual void OnCreate()
-        {
-        }
     }
 
     public class Activity : Context
@@ -110,13 +106,13 @@ namespace Android.App
         internal FragmentManager(Activity activity) => Activity = activity;
     }
 
-    public class Dialog : Java.Lang.Object
+    public class Dialog
     {
         internal readonly Activity Owner;
         internal View Content;
         internal DialogFragment Fragment;
 
-        internal Dialog(Context context) => Owner = context as Activity ?? Phone.Top;
+        internal Dialog(Context context) => Owner = (Activity)context;
 
         public Window Window { get; } = new Window();
 
@@ -178,18 +174,12 @@ namespace Android.App
             }
 
             public AlertDialog Create() => dialog;
-
-            public AlertDialog Show()
-            {
-                dialog.Show();
-                return dialog;
-            }
         }
     }
 
     public enum DialogFragmentStyle { NoTitle = 1 }
 
-    public class DialogFragment : Java.Lang.Object
+    public class DialogFragment
     {
         public Bundle Arguments { get; set; }
 
@@ -218,7 +208,5 @@ namespace Android.App
                 OnResume();
             });
         }
-
-        public void Dismiss() => Dialog?.Cancel();
     }
 }

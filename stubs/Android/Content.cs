@@ -118,7 +118,7 @@ namespace Android.Content
 
     public enum FileCreationMode { Private = 0 }
 
-    public abstract class Context : Java.Lang.Object
+    public abstract class Context
     {
         public const string ConnectivityService = "connectivity";
         public const string InputMethodService = "input_method";
@@ -153,7 +153,7 @@ namespace Android.Content
             new SharedPreferences(Path.Combine(Phone.DataDir, "shared_prefs", name + ".xml"));
     }
 
-    public class Intent : Java.Lang.Object
+    public class Intent
     {
         public const string ActionView = "android.intent.action.VIEW";
         public const string ActionSend = "android.intent.action.SEND";
@@ -230,7 +230,6 @@ namespace Android.Content
         ISharedPreferencesEditor PutInt(string key, int value);
         ISharedPreferencesEditor PutBoolean(string key, bool value);
         bool Commit();
-        void Apply();
     }
 
     // Kept as Android keeps them: <map><int name="..." value="..."/><boolean .../></map>.
@@ -243,12 +242,11 @@ namespace Android.Content
         private Dictionary<string, XElement> Read() =>
             File.Exists(path) ? XElement.Load(path).Elements().ToDictionary(e => (string)e.Attribute("name")) : new();
 
-        private string Value(string key, string type) =>
-            Read().TryGetValue(key, out var e) ? (e.Name == type ? (string)e.Attribute("value") : throw new InvalidCastException(key + " is not a " + type)) : null;
+        private string Value(string key) => Read().TryGetValue(key, out var e) ? (string)e.Attribute("value") : null;
 
-        public int GetInt(string key, int defValue) => Value(key, "int") is string v ? int.Parse(v) : defValue;
+        public int GetInt(string key, int defValue) => Value(key) is string v ? int.Parse(v) : defValue;
 
-        public bool GetBoolean(string key, bool defValue) => Value(key, "boolean") is string v ? bool.Parse(v) : defValue;
+        public bool GetBoolean(string key, bool defValue) => Value(key) is string v ? bool.Parse(v) : defValue;
 
         public ISharedPreferencesEditor Edit() => new Editor(this);
 
@@ -278,8 +276,6 @@ namespace Android.Content
                 new XElement("map", all.Values).Save(preferences.path);
                 return true;
             }
-
-            public void Apply() => Commit();
         }
     }
 }

@@ -9,11 +9,10 @@ using Android.Gms.Maps.Model;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
-using Android.Widget;
 
 namespace Android.Gms.Analytics
 {
-    public class GoogleAnalytics : Java.Lang.Object
+    public class GoogleAnalytics
     {
         private static readonly GoogleAnalytics instance = new();
 
@@ -27,7 +26,7 @@ namespace Android.Gms.Analytics
         public Tracker NewTracker(string trackingId) => new Tracker();
     }
 
-    public class Tracker : Java.Lang.Object
+    public class Tracker
     {
         private string screenName;
 
@@ -78,7 +77,7 @@ namespace Android.Gms.Analytics
 
 namespace Android.Locations
 {
-    public class Location : Java.Lang.Object
+    public class Location
     {
         internal Location(double latitude, double longitude)
         {
@@ -98,7 +97,7 @@ namespace Android.Gms.Location
         public static FusedLocationProviderClient GetFusedLocationProviderClient(Context context) => new FusedLocationProviderClient();
     }
 
-    public class FusedLocationProviderClient : Java.Lang.Object
+    public class FusedLocationProviderClient
     {
         // The device's GPS fix, answered on the main thread; null without one.
         public Task<Android.Locations.Location> GetLastLocationAsync()
@@ -112,7 +111,7 @@ namespace Android.Gms.Location
 
 namespace Android.Gms.Maps.Model
 {
-    public class LatLng : Java.Lang.Object
+    public class LatLng
     {
         public LatLng(double latitude, double longitude)
         {
@@ -124,7 +123,7 @@ namespace Android.Gms.Maps.Model
         public double Longitude { get; }
     }
 
-    public class CameraPosition : Java.Lang.Object
+    public class CameraPosition
     {
         internal CameraPosition(LatLng target, float zoom)
         {
@@ -136,17 +135,17 @@ namespace Android.Gms.Maps.Model
         public float Zoom { get; }
     }
 
-    public class BitmapDescriptor : Java.Lang.Object
+    public class BitmapDescriptor
     {
         internal string Name;
     }
 
     public static class BitmapDescriptorFactory
     {
-        public static BitmapDescriptor FromResource(int resourceId) => new BitmapDescriptor { Name = Phone.Name(resourceId, "drawable", "mipmap") };
+        public static BitmapDescriptor FromResource(int resourceId) => new BitmapDescriptor { Name = Phone.Name(resourceId, "drawable") };
     }
 
-    public class MarkerOptions : Java.Lang.Object
+    public class MarkerOptions
     {
         internal LatLng Position;
         internal string Title;
@@ -171,7 +170,7 @@ namespace Android.Gms.Maps.Model
         }
     }
 
-    public class Marker : Java.Lang.Object
+    public class Marker
     {
         private readonly GoogleMap map;
         internal readonly BitmapDescriptor Icon;
@@ -226,7 +225,7 @@ namespace Android.Gms.Maps
         }
     }
 
-    public class CameraUpdate : Java.Lang.Object
+    public class CameraUpdate
     {
         internal CameraPosition Position;
     }
@@ -236,7 +235,7 @@ namespace Android.Gms.Maps
         public static CameraUpdate NewLatLngZoom(LatLng latLng, float zoom) => new CameraUpdate { Position = new CameraPosition(latLng, zoom) };
     }
 
-    public class GoogleMap : Java.Lang.Object
+    public class GoogleMap
     {
         internal readonly List<Marker> Markers = new();
         internal Android.Views.View InfoWindow;
@@ -265,22 +264,12 @@ namespace Android.Gms.Maps
 
         public void MoveCamera(CameraUpdate update) => CameraPosition = update.Position;
 
-        public void AnimateCamera(CameraUpdate update) => CameraPosition = update.Position;
-
         public void SetInfoWindowAdapter(IInfoWindowAdapter adapter) => this.adapter = adapter;
 
-        // The balloon: the adapter's window, else its contents, else the title.
-        internal void ShowInfoWindow(Marker marker) =>
-            InfoWindow = adapter?.GetInfoWindow(marker) ?? adapter?.GetInfoContents(marker) ?? new TextView { Text = marker.Title };
+        // The balloon: the adapter's window, else its contents.
+        internal void ShowInfoWindow(Marker marker) => InfoWindow = adapter.GetInfoWindow(marker) ?? adapter.GetInfoContents(marker);
 
-        // Unless a handler says it handled the click, the marker shows its balloon.
-        internal void Click(Marker marker)
-        {
-            var e = new MarkerClickEventArgs(marker);
-            MarkerClick?.Invoke(this, e);
-            if (!e.Handled)
-                marker.ShowInfoWindow();
-        }
+        internal void Click(Marker marker) => MarkerClick?.Invoke(this, new MarkerClickEventArgs(marker));
 
         internal void Pan(LatLng target)
         {
@@ -299,7 +288,6 @@ namespace Android.Gms.Maps
             internal MarkerClickEventArgs(Marker marker) => Marker = marker;
 
             public Marker Marker { get; }
-            public bool Handled { get; set; }
         }
     }
 }

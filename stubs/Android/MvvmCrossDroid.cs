@@ -30,17 +30,12 @@ namespace MvvmCross.Droid.Platform
         {
         }
 
-        protected virtual void InitializeLastChance()
-        {
-        }
-
         internal void Initialize()
         {
             Mvx.RegisterSingleton<IMvxViewDispatcher>(new AndroidViewDispatcher());
             Mvx.RegisterSingleton<IMvxAndroidCurrentTopActivity>(new TopActivity());
             InitializeFirstChance();
             CreateApp();
-            InitializeLastChance();
         }
 
         private class TopActivity : IMvxAndroidCurrentTopActivity
@@ -56,9 +51,7 @@ namespace MvvmCross.Droid.Platform
         {
             Phone.Post(() =>
             {
-                var activities = Phone.App.GetTypes().Where(t => typeof(MvxActivity).IsAssignableFrom(t)).ToList();
-                var activity = activities.FirstOrDefault(t => MvxActivity.DeclaredViewModel(t) == request.ViewModelType)
-                    ?? activities.FirstOrDefault(t => t.Name + "Model" == request.ViewModelType.Name)
+                var activity = Phone.App.GetTypes().FirstOrDefault(t => typeof(MvxActivity).IsAssignableFrom(t) && MvxActivity.DeclaredViewModel(t) == request.ViewModelType)
                     ?? throw new InvalidOperationException("The app has no activity for " + request.ViewModelType.Name);
                 Phone.Launch(new Intent(Phone.Top, activity) { Request = request });
             });

@@ -88,9 +88,9 @@ namespace Android.Runtime
                 .ToDictionary(e => (string)e.Attribute("name"), e => e.Value);
         }
 
-        internal static string Name(int id, params string[] types)
+        internal static string Name(int id, string type)
         {
-            if (names.TryGetValue(id, out var name) && types.Contains(name.Type))
+            if (names.TryGetValue(id, out var name) && name.Type == type)
                 return name.Name;
             throw new Resources.NotFoundException("Resource ID #0x" + id.ToString("x"));
         }

@@ -23,7 +23,7 @@ namespace Android.Support.V4.App
         }
     }
 
-    public class Fragment : Java.Lang.Object
+    public class Fragment
     {
         public Bundle Arguments { get; set; }
 
@@ -51,7 +51,7 @@ namespace Android.Support.V4.App
 
 namespace Android.Support.V4.View
 {
-    public abstract class PagerAdapter : Java.Lang.Object
+    public abstract class PagerAdapter
     {
         public abstract int Count { get; }
 
@@ -148,21 +148,21 @@ namespace Android.Support.V7.Widget
             });
         }
 
-        public abstract class Adapter : Java.Lang.Object
+        public abstract class Adapter
         {
             public abstract int ItemCount { get; }
             public abstract ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType);
             public abstract void OnBindViewHolder(ViewHolder holder, int position);
         }
 
-        public class ViewHolder : Java.Lang.Object
+        public class ViewHolder
         {
             public ViewHolder(Android.Views.View itemView) => ItemView = itemView;
 
             public Android.Views.View ItemView { get; }
         }
 
-        public abstract class LayoutManager : Java.Lang.Object
+        public abstract class LayoutManager
         {
         }
     }

@@ -20,9 +20,9 @@ using Android.Widget;
 
 namespace Android.Views
 {
-    public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
+    public enum ViewStates { Visible = 0, Gone = 8 }
 
-    public class View : Java.Lang.Object
+    public class View
     {
         internal int Id;
         internal string Kind;
@@ -119,18 +119,15 @@ namespace Android.Views
     }
 
     // Builds views from the app's Resources/layout XML by element name, as a phone does.
-    public class LayoutInflater : Java.Lang.Object
+    public class LayoutInflater
     {
         internal static readonly XNamespace Android = "http://schemas.android.com/apk/res/android";
 
         private static readonly Dictionary<string, Func<View>> Kinds = new()
         {
-            ["View"] = () => new View(),
             ["ProgressBar"] = () => new View(),
             ["LinearLayout"] = () => new LinearLayout(),
             ["RelativeLayout"] = () => new ViewGroup(),
-            ["FrameLayout"] = () => new ViewGroup(),
-            ["ScrollView"] = () => new ViewGroup(),
             ["RadioGroup"] = () => new LinearLayout(),
             ["TextView"] = () => new TextView(),
             ["EditText"] = () => new EditText(),
@@ -186,12 +183,8 @@ namespace Android.Views
             return view;
         }
 
-        // @drawable/x or @mipmap/x; a colour is no image.
-        private static Drawable Image(string value)
-        {
-            var parts = value?.TrimStart('@').Split('/');
-            return parts?.Length == 2 && (parts[0] == "drawable" || parts[0] == "mipmap") ? new Drawable(Phone.Id(parts[0], parts[1])) : null;
-        }
+        // @drawable/x
+        private static Drawable Image(string value) => value == null ? null : new Drawable(Phone.Id("drawable", value.Substring("@drawable/".Length)));
     }
 }
 
@@ -200,7 +193,9 @@ namespace Android.Views.InputMethods
     public class InputMethodManager : Java.Lang.Object
     {
         // The device has no on-screen keyboard to hide.
-        public bool HideSoftInputFromWindow(IBinder windowToken, int flags) => true;
+        public void HideSoftInputFromWindow(IBinder windowToken, int flags)
+        {
+        }
     }
 }
 
@@ -211,7 +206,7 @@ namespace Android.Graphics.Drawables
         internal readonly string Name;
 
         // Fails, as on a phone, for an id that is no image of the app.
-        internal Drawable(int id) => Name = Phone.Name(id, "drawable", "mipmap");
+        internal Drawable(int id) => Name = Phone.Name(id, "drawable");
     }
 }
 
@@ -237,10 +232,8 @@ namespace Android.Text
 {
     public static class Html
     {
-        public static string FromHtml(string source) => Text(source);
-
         // The page's text: block tags part words, other tags go, entities are decoded.
-        internal static string Text(string html)
+        public static string FromHtml(string html)
         {
             html = Regex.Replace(html, @"<(head|script|style)\b[\s\S]*?</\1>", "", RegexOptions.IgnoreCase);
             html = Regex.Replace(html, @"</?(p|div|br|li|ul|ol|h\d|tr|td|table|body)\b[^>]*>", " ", RegexOptions.IgnoreCase);
@@ -281,7 +274,7 @@ namespace Android.Webkit
             const string assets = "file:///android_asset/";
             var path = url.StartsWith(assets) ? Phone.Asset(url.Substring(assets.Length)) : null;
             Url = url;
-            Page = path != null && File.Exists(path) ? Text.Html.Text(File.ReadAllText(path)) : "Webpage not available";
+            Page = path != null && File.Exists(path) ? Text.Html.FromHtml(File.ReadAllText(path)) : "Webpage not available";
         }
     }
 }
@@ -387,7 +380,7 @@ namespace Android.Widget
     {
     }
 
-    public enum ToastLength { Short = 0, Long = 1 }
+    public enum ToastLength { Long = 1 }
 
     public class Toast
     {

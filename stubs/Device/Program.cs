@@ -23,7 +23,7 @@ using Android.Widget;
 
 static class Program
 {
-    const string Usage = "usage: Device [--gps LAT,LON] [--offline] [--tablet] [--data DIR] [--app DIR]";
+    const string Usage = "usage: Device [--gps LAT,LON] [--offline] [--tablet] [--data DIR]";
     static readonly CultureInfo Invariant = CultureInfo.InvariantCulture;
     static Exception crash;
 
@@ -41,7 +41,6 @@ static class Program
                 case "--offline": Phone.Online = false; break;
                 case "--tablet": Phone.Tablet = true; break;
                 case "--data" when value != null: data = Path.GetFullPath(value); i++; break;
-                case "--app" when value != null: app = Path.GetFullPath(value); i++; break;
                 default: Console.Error.WriteLine(Usage); return 2;
             }
         }
@@ -55,8 +54,7 @@ static class Program
             Directory.CreateDirectory(data);
             Phone.Install(Assembly.LoadFrom(Path.Combine(app, "JalsaVexDroid.dll")), app, data);
             var types = Phone.App.GetTypes();
-            var application = types.FirstOrDefault(t => t.IsDefined(typeof(ApplicationAttribute)) && typeof(Application).IsAssignableFrom(t)) ?? typeof(Application);
-            ((Application)Activator.CreateInstance(application, IntPtr.Zero, JniHandleOwnership.DoNotTransfer)).OnCreate();
+            Activator.CreateInstance(types.First(t => t.IsDefined(typeof(ApplicationAttribute))), IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
             var launcher = types.FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true)
                 ?? throw new InvalidOperationException("The app has no MainLauncher activity");
             Phone.Launch(new Intent(Android.App.Application.Context, launcher));

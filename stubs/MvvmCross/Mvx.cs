@@ -31,14 +31,6 @@ namespace MvvmCross.Platform
             return (T)Resolve(typeof(T));
         }
 
-        public static bool CanResolve<T>()
-        {
-            lock (Sync)
-            {
-                return Factories.ContainsKey(typeof(T)) || IsConstructible(typeof(T));
-            }
-        }
-
         public static object IocConstruct(Type type)
         {
             var constructor = type.GetConstructors().OrderByDescending(c => c.GetParameters().Length).FirstOrDefault();
@@ -70,14 +62,9 @@ namespace MvvmCross.Platform
             }
             if (factory != null)
                 return factory();
-            if (!IsConstructible(type))
+            if (!type.IsClass || type.IsAbstract)
                 throw new InvalidOperationException("Mvx: nothing is registered for " + type.FullName);
             return IocConstruct(type);
-        }
-
-        private static bool IsConstructible(Type type)
-        {
-            return type.IsClass && !type.IsAbstract;
         }
     }
 }

@@ -14,12 +14,12 @@ namespace MvvmCross.Core.ViewModels
 
     public interface IMvxAppStart
     {
-        void Start(object hint = null);
+        void Start();
     }
 
     public class MvxAppStart<TViewModel> : IMvxAppStart
     {
-        public void Start(object hint = null)
+        public void Start()
         {
             Mvx.Resolve<IMvxViewDispatcher>().ShowViewModel(MvxViewModelRequest.GetDefaultRequest(typeof(TViewModel)));
         }

@@ -5,28 +5,6 @@ using System.Windows.Input;
 
 namespace MvvmCross.Core.ViewModels
 {
-    public class MvxCommand : ICommand
-    {
-        private readonly Action _execute;
-
-        public MvxCommand(Action execute)
-        {
-            _execute = execute;
-        }
-
-        public event EventHandler CanExecuteChanged { add { } remove { } }
-
-        public bool CanExecute(object parameter)
-        {
-            return true;
-        }
-
-        public void Execute(object parameter)
-        {
-            _execute();
-        }
-    }
-
     public class MvxCommand<T> : ICommand
     {
         private readonly Action<T> _execute;
@@ -49,29 +27,24 @@ namespace MvvmCross.Core.ViewModels
         }
     }
 
-    public class MvxAsyncCommand : ICommand
+    public class MvxCommand : MvxCommand<object>
+    {
+        public MvxCommand(Action execute) : base(parameter => execute())
+        {
+        }
+    }
+
+    // Execute starts the task and returns at once; the task runs on.
+    public class MvxAsyncCommand : MvxCommand
     {
         private readonly Func<Task> _execute;
 
-        public MvxAsyncCommand(Func<Task> execute)
+        public MvxAsyncCommand(Func<Task> execute) : base(() => execute())
         {
             _execute = execute;
         }
 
-        public event EventHandler CanExecuteChanged { add { } remove { } }
-
-        public bool CanExecute(object parameter)
-        {
-            return true;
-        }
-
-        // Starts the task and returns at once; the task runs on.
-        public void Execute(object parameter)
-        {
-            ExecuteAsync(parameter);
-        }
-
-        public Task ExecuteAsync(object parameter = null)
+        public Task ExecuteAsync()
         {
             return _execute();
         }

@@ -8,14 +8,12 @@ namespace MvvmCross.Core.Platform
 {
     public static class MvxSimplePropertyDictionaryExtensionMethods
     {
-        // Each public readable property with a value becomes a name / invariant text pair.
+        // Each public property with a value becomes a name / invariant text pair.
         public static IDictionary<string, string> ToSimplePropertyDictionary(this object input)
         {
             var result = new Dictionary<string, string>();
             foreach (var property in input.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
-                if (!property.CanRead)
-                    continue;
                 var value = property.GetValue(input);
                 if (value != null)
                     result[property.Name] = Convert.ToString(value, CultureInfo.InvariantCulture);

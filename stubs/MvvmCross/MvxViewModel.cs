@@ -3,9 +3,9 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using MvvmCross.Core.Platform;
 using MvvmCross.Core.Views;
 using MvvmCross.Platform;
 
@@ -25,13 +25,8 @@ namespace MvvmCross.Core.ViewModels
             if (EqualityComparer<T>.Default.Equals(storage, value))
                 return false;
             storage = value;
-            RaisePropertyChanged(propertyName);
-            return true;
-        }
-
-        protected void RaisePropertyChanged(string propertyName)
-        {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+            return true;
         }
 
         public virtual void Start()
@@ -41,13 +36,6 @@ namespace MvvmCross.Core.ViewModels
         protected bool ShowViewModel<TViewModel>() where TViewModel : IMvxViewModel
         {
             return Mvx.Resolve<IMvxViewDispatcher>().ShowViewModel(MvxViewModelRequest.GetDefaultRequest(typeof(TViewModel)));
-        }
-
-        protected bool ShowViewModel<TViewModel>(object parameterValuesObject) where TViewModel : IMvxViewModel
-        {
-            var request = MvxViewModelRequest.GetDefaultRequest(typeof(TViewModel));
-            request.ParameterValues = parameterValuesObject.ToSimplePropertyDictionary();
-            return Mvx.Resolve<IMvxViewDispatcher>().ShowViewModel(request);
         }
 
         protected bool Close(IMvxViewModel viewModel)
@@ -74,29 +62,16 @@ namespace MvvmCross.Core.ViewModels
         public static IMvxViewModel LoadViewModel(MvxViewModelRequest request)
         {
             var viewModel = (IMvxViewModel)Mvx.IocConstruct(request.ViewModelType);
-            foreach (var method in request.ViewModelType.GetMethods(BindingFlags.Public | BindingFlags.Instance))
-            {
-                if (method.Name != "Init")
-                    continue;
-                var parameters = method.GetParameters();
-                var arguments = new object[parameters.Length];
-                for (var i = 0; i < parameters.Length; i++)
-                    arguments[i] = ArgumentFor(parameters[i], request.ParameterValues);
-                method.Invoke(viewModel, arguments);
-                break;
-            }
+            var init = request.ViewModelType.GetMethod("Init");
+            init?.Invoke(viewModel, init.GetParameters().Select(p => ArgumentFor(p, request.ParameterValues)).ToArray());
             viewModel.Start();
             return viewModel;
         }
 
+        // A value not given is null, which Invoke passes as the type's default.
         private static object ArgumentFor(ParameterInfo parameter, IDictionary<string, string> values)
         {
-            foreach (var pair in values)
-            {
-                if (string.Equals(pair.Key, parameter.Name, StringComparison.OrdinalIgnoreCase))
-                    return Convert.ChangeType(pair.Value, parameter.ParameterType, CultureInfo.InvariantCulture);
-            }
-            return parameter.ParameterType.IsValueType ? Activator.CreateInstance(parameter.ParameterType) : null;
+            return values.TryGetValue(parameter.Name, out var value) ? Convert.ChangeType(value, parameter.ParameterType, CultureInfo.InvariantCulture) : null;
         }
     }
 }
