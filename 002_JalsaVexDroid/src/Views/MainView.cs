@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.ComponentModel;
-using System.Globalization;
 using System.Linq;
 using Android.App;
 using Android.Content;
@@ -101,7 +101,7 @@ namespace JalsaVex.Droid.Views
             ViewModel.MenuViewModel.PropertyChanged += ViewModelChanged;
             ((INotifyPropertyChanged)ViewModel.FilterViewModel).PropertyChanged += ViewModelChanged;
             ((INotifyPropertyChanged)ViewModel.RangeViewModel).PropertyChanged += ViewModelChanged;
-            ViewModel.PoISource.CollectionChanged += (sender, e) => ShowMarkers();
+            ViewModel.PoISource.CollectionChanged += PoISourceChanged;
 
             if (ViewModel.FirstTuto)
             {
@@ -198,18 +198,38 @@ namespace JalsaVex.Droid.Views
         }
 
         /// <summary>
+        /// Added POIs get their markers; any other change redraws them all.
+        /// </summary>
+        private void PoISourceChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            if (e.Action == NotifyCollectionChangedAction.Add)
+            {
+                AddMarkers(e.NewItems.Cast<POI>());
+            }
+            else
+            {
+                ShowMarkers();
+            }
+        }
+
+        private void ShowMarkers()
+        {
+            map?.Clear();
+            markerPois.Clear();
+            AddMarkers(ViewModel.PoISource);
+        }
+
+        /// <summary>
         /// One marker per POI, at its location (longitude then latitude), with the icon of its
         /// displayed type and the name of its first unit.
         /// </summary>
-        private void ShowMarkers()
+        private void AddMarkers(IEnumerable<POI> pois)
         {
             if (map == null)
             {
                 return;
             }
-            map.Clear();
-            markerPois.Clear();
-            foreach (var poi in ViewModel.PoISource)
+            foreach (var poi in pois)
             {
                 int icon = Resources.GetIdentifier("pin_" + poi.DisplayAs.Type.ToString().ToLower(), "drawable", PackageName);
                 var marker = map.AddMarker(new MarkerOptions()
@@ -239,7 +259,7 @@ namespace JalsaVex.Droid.Views
             intent.PutExtra("UnitOfActivityCPVilles", units.Select(u => u.PostalCode + " " + u.City).ToArray());
             intent.PutExtra("Notes", units.Select(u => PoiViewHolder.GetNote(u.Evaluation.Type)).ToArray());
             intent.PutExtra("NotesTexts", units.Select(u => u.Evaluation.Name).ToArray());
-            intent.PutExtra("EvaluationDates", units.Select(u => "Dernier Contrôle : " + u.AuditedAt.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture)).ToArray());
+            intent.PutExtra("EvaluationDates", units.Select(PoiViewHolder.EvaluationDate).ToArray());
             // Latitude then longitude, as the pop-in's route uses them.
             intent.PutExtra("Position", new double[] { poi.Location.Coordinates[1], poi.Location.Coordinates[0] });
             ViewModel.PopInViewModel.IsDisplayed = true;

@@ -719,7 +719,7 @@ namespace JalsaVex.Droid.Views
         /// 7 and month 3 give "07/03/" followed by the year, and day 12 and month 11 give "12/11/"
         /// followed by the year.
         /// </summary>
-        public string EvaluationDate(UnitOfActivity activity)
+        public static string EvaluationDate(UnitOfActivity activity)
         {
             string date = "";
 
