@@ -108,7 +108,7 @@ namespace JalsaVex.Tests
 		public async Task SearchByAgreementListsTheUnit()
 		{
 			var search = OpenSearch(await StartMap(null));
-			search.Agreement = "FR 75.104.001 CE";
+			search.Agreement = "75.104.001";
 
 			await ((MvxAsyncCommand)search.SearchAgreementCommand).ExecuteAsync();
 
@@ -163,7 +163,7 @@ namespace JalsaVex.Tests
 		public async Task SummaryCommandReachesSummaryInit()
 		{
 			var search = OpenSearch(await StartMap(null));
-			search.Agreement = "FR 75.104.001 CE";
+			search.Agreement = "75.104.001";
 			await ((MvxAsyncCommand)search.SearchAgreementCommand).ExecuteAsync();
 
 			search.SummaryCommand.Execute(Mvx.Resolve<IMvxJsonConverter>().SerializeObject(search.SearchResults.Single()));
@@ -171,7 +171,7 @@ namespace JalsaVex.Tests
 			var summary = (SummaryViewModel)Dispatcher.Shown.Last();
 			Assert.Equal("Boucherie Saint-Louis", summary.Activity.Name);
 			Assert.Equal(EvaluationType.ToImprove, summary.Activity.Evaluation.Type);
-			Assert.Equal("FR 75.104.001 CE", summary.Agreement);
+			Assert.Equal("75.104.001", summary.Agreement);
 		}
 
 		[Fact]
@@ -295,7 +295,7 @@ namespace JalsaVex.Tests
 			Assert.Equal(0, SavedSettings.Controls);
 
 			var search = OpenSearch(map);
-			search.Agreement = "FR 75.104.001 CE";
+			search.Agreement = "75.104.001";
 			await ((MvxAsyncCommand)search.SearchAgreementCommand).ExecuteAsync();
 			Assert.StartsWith("Erreur de connexion", UI.Warnings.Single());
 		}

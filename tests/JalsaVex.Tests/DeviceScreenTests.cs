@@ -28,7 +28,7 @@ namespace JalsaVex.Tests
 		[Fact]
 		public void SearchByAgreementListsItsUnit()
 		{
-			var screens = Search("type agrement FR 75.104.001 CE", "enter agrement");
+			var screens = Search("type agrement 75.104.001", "enter agrement");
 			Assert.Contains("list: RecyclerView 1 rows\nrow: 0 image=round_icon_butchery \"Boucherie Saint-Louis\" \"Boucherie-Charcuterie\" \"40 rue Saint-Louis-en-l'Île\" \"75004 Paris\"", screens[4]);
 		}
 
@@ -65,7 +65,7 @@ namespace JalsaVex.Tests
 		[Fact]
 		public void FocusingTheAgreementClearsTheOtherFieldsAndTheReverse()
 		{
-			var screens = Search("type libelle pain", "type CP 75004", "type ville Paris", "tap agrement", "type agrement FR 75.104.001 CE", "tap ville");
+			var screens = Search("type libelle pain", "type CP 75004", "type ville Paris", "tap agrement", "type agrement 75.104.001", "tap ville");
 			Assert.Equal("view: libelle EditText \"\"", View(screens[6], "libelle"));
 			Assert.Equal("view: CP EditText \"\"", View(screens[6], "CP"));
 			Assert.Equal("view: ville EditText \"\"", View(screens[6], "ville"));
@@ -141,7 +141,7 @@ namespace JalsaVex.Tests
 		[Fact]
 		public void ScreensSendTheirAnalyticsHits()
 		{
-			var screens = Search("type agrement FR 75.104.001 CE", "enter agrement", "item 0", "tap Navigation", "ok", "tap Back", "back",
+			var screens = Search("type agrement 75.104.001", "enter agrement", "item 0", "tap Navigation", "ok", "tap Back", "back",
 				"tap buttonMenu", "tap buttonInfos", "tap backInfos", "tap tvPartager", "tap buttonTuto");
 			Assert.Equal(new[] { "screen SearchPage", "event Search Agreement / Enter pressed", "event Route Searched / Button Route Pressed",
 				"screen InformationsPage", "event App Shared / Button Shared Pressed", "screen TutorialPage" },

@@ -53,7 +53,7 @@ namespace JalsaVex.Services
 
         public Task<IEnumerable<UnitOfActivity>> SearchUnitOfActivitiesWithAgreement(string agreement, CancellationTokenSource cts)
         {
-            return QueryAsync<UnitOfActivity>("SELECT VALUE u FROM p JOIN u IN p.inspectedUnits WHERE u.agreement = @agreement",
+            return QueryAsync<UnitOfActivity>("SELECT VALUE u FROM p JOIN u IN p.inspectedUnits WHERE CONTAINS(u.agreement, @agreement)",
                 new SqlParameterCollection { new SqlParameter("@agreement", agreement) }, cts.Token);
         }
 
