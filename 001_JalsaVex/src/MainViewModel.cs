@@ -567,8 +567,14 @@ namespace JalsaVex
             }            
         }
 
+        /// <summary>
+        /// A new radius drops the cache, so FilterSavedPoi fetches again around the phone's
+        /// position with it. Without a position, the cache is only filtered again.
+        /// </summary>
         private async void OnRangeChanged()
         {
+            if (UserPosition != null)
+                _savedPoISource = null;
             try
             {
                 var filterList = await FilterSavedPoi();
@@ -919,8 +925,8 @@ namespace JalsaVex
                     }
                     catch (HttpRequestException)
                     {
-                        // On a connection error the method returns silently with no popup. The
-                        // finally block still clears IsLoading.
+                        // The finally block still clears IsLoading.
+                        UIService.ShowConnectionPopup(ErrorConnection);
                         return;
                     }
                     finally

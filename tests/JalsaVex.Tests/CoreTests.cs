@@ -315,13 +315,14 @@ namespace JalsaVex.Tests
 			var unit = new UnitOfActivity
 			{
 				Name = "Le Café", UACode = "UA1", AuditedAt = new DateTimeOffset(2016, 3, 5, 0, 0, 0, TimeSpan.Zero),
-				Activities = new[] { "Restaurant", "Traiteur" },
+				Activities = new[] { "Restaurant", "Traiteur", "Restaurant" },
 				Evaluation = new Evaluation { Type = EvaluationType.Good, Name = "Satisfaisant" }
 			};
 			var dict = new Business.SummaryActivity(unit, null, "cafe", null, null).ToSimplePropertyDictionary();
 			Assert.Equal("05/03/2016", dict["AuditedAt"]);
 			Assert.Equal("Good", dict["Evaluation.Type"]);
 			Assert.Equal("Traiteur", dict["Activities[1]"]);
+			Assert.Equal("Restaurant", dict["Activities[2]"]);
 			Assert.Equal("Le Café", dict["Name"]);
 		}
 	}

@@ -81,7 +81,7 @@ namespace JalsaVex.Tests
 			var s = Device.Run(Paris + data, "back", "tap buttonRayon", "tap radioButton2", "tap RayonButtonVue",
 				"tap buttonRayon", "tap radioButton3", "tap undoTextView", "tap buttonRayon");
 			Assert.Contains("view: radioButton0 RadioButton \"5 km\" checked", s[2]);
-			Assert.Equal(15, Markers(s[4]));
+			Assert.Contains("\"Boucherie de Saint-Cloud\"", s[4]);
 			Assert.DoesNotContain("dialog:", s[4]);
 			Assert.Contains("view: radioButton2 RadioButton \"20 km\" checked", s[5]);
 			Assert.Contains("view: radioButton2 RadioButton \"20 km\" checked", s[8]);

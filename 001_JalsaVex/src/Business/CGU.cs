@@ -145,12 +145,11 @@ namespace JalsaVex.Business
             dict.Add(new KeyValuePair<string, string> ("Evaluation.Type", this.Evaluation.Type.ToString()));
             // Each activity gets its own indexed key, for example "Activities[0]" and
             // "Activities[1]".
+            int index = 0;
             foreach (var act in this.Activities)
             {
-                // IndexOf gives the first match, so two equal activity strings would both produce
-                // the same key, and Dictionary.Add would then throw. Calling ToList on every pass
-                // also makes this loop quadratic.
-                dict.Add(new KeyValuePair<string, string>("Activities[" + Activities.ToList().IndexOf(act) + "]", act));
+                // The position is counted, so two equal activity strings still get their own keys.
+                dict.Add(new KeyValuePair<string, string>("Activities[" + index++ + "]", act));
             }
             return dict;
         }

@@ -201,9 +201,9 @@ namespace JalsaVex.ViewModels
             if (listUa != null && IsSearching)
             {
                 List<UnitOfActivity> result = listUa.ToList();
-                // Exactly 100 results already takes the capped branch. For example, 100 or 150
-                // matches both show a warning and list 100 entries.
-                if (result.Count < 100)
+                // Up to 100 results all fit; more, for example 150, show a warning and list 100
+                // entries.
+                if (result.Count <= 100)
                 {
                     SearchResults.Clear();
                     SearchResults.AddRange(result);

@@ -47,8 +47,15 @@ namespace JalsaVex.Droid.Views
 
         /// <summary>
         /// The fonts and scale are held in fields rather than in Arguments, so they are not in the
-        /// saved bundle.
+        /// saved bundle: when the system rebuilds the dialog (rotation, process restore) through
+        /// the empty constructor, they are loaded again from the application, as MainView loads
+        /// them.
         /// </summary>
+        public FiltreFragment() : this(Typeface.CreateFromAsset(Application.Context.Assets, "Fonts/Dosis-SemiBold.ttf"),
+            Typeface.CreateFromAsset(Application.Context.Assets, "Fonts/Dosis-Regular.ttf"), Application.Context.Resources.DisplayMetrics.Density)
+        {
+        }
+
         public FiltreFragment(Typeface font, Typeface font2, float scale)
         {
             this.font = font;
@@ -219,8 +226,9 @@ namespace JalsaVex.Droid.Views
                     localItem.ImageName = item.ToString();
                     // i advances for every listed type, even unmapped ones, so states stay aligned
                     // with the types list. A states array shorter than the 17 listed types throws
-                    // IndexOutOfRangeException.
-                    localItem.IsSelected = states[i];
+                    // IndexOutOfRangeException. ProductionTransformation has no check box here, so
+                    // it starts unselected: what the dialog applies is what the boxes show.
+                    localItem.IsSelected = states[i] && item != UAType.ProductionTransformation;
                     localItem.TypeName = mappedItem.Value.Name;
                     ret.Add(localItem);
                 }

@@ -28,6 +28,16 @@ namespace JalsaVex.Droid.Views
         private int _newRadius;
 
         /// <summary>
+        /// Used when the system rebuilds the dialog (rotation, process restore): the fonts, scale
+        /// and current radius are loaded again, as MainView loads them.
+        /// </summary>
+        public RayonFragment() : this(Typeface.CreateFromAsset(Application.Context.Assets, "Fonts/Dosis-SemiBold.ttf"),
+            Typeface.CreateFromAsset(Application.Context.Assets, "Fonts/Dosis-Regular.ttf"), Application.Context.Resources.DisplayMetrics.Density,
+            new SettingsManager().RetrieveRadius())
+        {
+        }
+
+        /// <summary>
         /// The pending choice starts as the current radius, so pressing the confirm button without
         /// tapping a radio saves that radius again.
         /// </summary>
