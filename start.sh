@@ -6,7 +6,7 @@ set -euo pipefail
 cd "$(dirname "$0")"
 
 dotnet build stubs/Device/Device.csproj -nologo -v q -clp:ErrorsOnly >&2
-dotnet build 002_JalsaVexDroid/JalsaVexDroid.csproj -nologo -v q -clp:ErrorsOnly >&2
+dotnet build JalsaVexDroid/JalsaVexDroid.csproj -nologo -v q -clp:ErrorsOnly >&2
 
 . stubs/cosmosdb/serve.sh
 

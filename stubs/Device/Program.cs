@@ -31,7 +31,7 @@ static class Program
     {
         Console.OutputEncoding = Encoding.UTF8;
         var root = Root();
-        string app = Path.Combine(root, "002_JalsaVexDroid", "bin", "Debug", "net10.0"), data = Path.Combine(root, ".device-data");
+        string app = Path.Combine(root, "JalsaVexDroid", "bin", "Debug", "net10.0"), data = Path.Combine(root, ".device-data");
         for (var i = 0; i < args.Length; i++)
         {
             var value = i + 1 < args.Length ? args[i + 1] : null;
