@@ -541,7 +541,7 @@ namespace JalsaVex
                 item.DisplayAs = ChangeIconFilter(item);
             }
 
-            return listFilter.Where(x => true);
+            return listFilter;
         }
 
         /// <summary>
@@ -866,7 +866,7 @@ namespace JalsaVex
         {
             if (!item.InspectedUnits.All(x => x.Type.Type == UAType.Restaurant))
             {
-                var activityUnit = ApplyFilters(item.InspectedUnits.Select(velo => new ActivityUnit(velo)).ToList());
+                var activityUnit = ApplyFilters(item.InspectedUnits.Select(unit => new ActivityUnit(unit)).ToList());
                 
                 if(activityUnit != null && activityUnit.Count() > 0)
                 {

@@ -96,10 +96,10 @@ namespace JalsaVex.Droid.Views
             // Converts dp to pixels, with the +0.5 rounding to nearest. For example, a scale of
             // 2.0 gives 640 x 860 pixels for 320 x 430 dp.
             int pixels_320 = (int)(320 * scale + 0.5f);
-            int pixels_450 = (int)(430 * scale + 0.5f);
+            int pixels_430 = (int)(430 * scale + 0.5f);
             // Runs in OnResume because the dialog window exists by then, and the layout is
             // reapplied each time the dialog resumes.
-            this.Dialog.Window.SetLayout(pixels_320, pixels_450);
+            this.Dialog.Window.SetLayout(pixels_320, pixels_430);
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
@@ -129,7 +129,6 @@ namespace JalsaVex.Droid.Views
             note_c = view.FindViewById<CheckBox>(Resource.Id.checkBoxNoteC);
             note_d = view.FindViewById<CheckBox>(Resource.Id.checkBoxNoteD);
 
-            filters = new ObservableCollection<FilterItem>();
             filters = InitFilters(states);
             // Checkbox states are set before the CheckedChange handlers are attached below. Those
             // handlers toggle IsSelected instead of reading the new value, so attaching them first
