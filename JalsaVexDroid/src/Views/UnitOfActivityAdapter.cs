@@ -77,8 +77,7 @@ namespace JalsaVex.Droid.Views
             bundle.PutString(ARG_NOTETEXT, noteText);
             bundle.PutString(ARG_DATE, date);
 
-            UnitOfActivityFragment fragment = new UnitOfActivityFragment() { Arguments = bundle };
-            return fragment;
+            return new UnitOfActivityFragment() { Arguments = bundle };
         }
 
         public override Android.Views.View OnCreateView(Android.Views.LayoutInflater inflater, Android.Views.ViewGroup container, Android.OS.Bundle savedInstanceState)
@@ -193,24 +192,24 @@ namespace JalsaVex.Droid.Views
             {
                 var noteIcon = view.FindViewById<ImageView>(Resource.Id.unitEx1);
 
-                noteIcon.Background = ContextCompat.GetDrawable(view.Context, 2130903103);
+                noteIcon.Background = ContextCompat.GetDrawable(view.Context, Resource.Drawable.note_a_selected);
             }
             if (Arguments.GetInt(ARG_NOTE) == 2)
             {       
                 var noteIcon = view.FindViewById<ImageView>(Resource.Id.unitEx2);
 
-                noteIcon.Background = ContextCompat.GetDrawable(view.Context, 2130903101);
+                noteIcon.Background = ContextCompat.GetDrawable(view.Context, Resource.Drawable.note_b_selected);
             }
             if (Arguments.GetInt(ARG_NOTE) == 3)
             {
                 var noteIcon = view.FindViewById<ImageView>(Resource.Id.unitEx3);
 
-                noteIcon.Background = ContextCompat.GetDrawable(view.Context, 2130903099);
+                noteIcon.Background = ContextCompat.GetDrawable(view.Context, Resource.Drawable.note_c_selected);
             }
             if (Arguments.GetInt(ARG_NOTE) == 4)
             {
                 var noteIcon = view.FindViewById<ImageView>(Resource.Id.unitEx4);
-                noteIcon.Background = ContextCompat.GetDrawable(view.Context, 2130903097);
+                noteIcon.Background = ContextCompat.GetDrawable(view.Context, Resource.Drawable.note_d_selected);
             }
 
         }
