@@ -29,7 +29,6 @@ namespace JalsaVexModel
 		public static string RemoveDiacritics(this string accentedStr)
 		{
 			var str = new StringBuilder();
-			str.Length = 0;
 			str.Append(accentedStr.Trim(' ').ToLower());
 			
 			// Order matters only in that each character is replaced in a single pass over the

@@ -84,7 +84,7 @@ namespace JalsaVex.Droid.Views
 
             // Shows the version name of the installed package.
             var Version = Android.App.Application.Context.PackageManager.GetPackageInfo(Android.App.Application.Context.PackageName, 0).VersionName;
-            var VersionFormat = "Version " + Version.ToString() + "";
+            var VersionFormat = "Version " + Version;
 
             tvInfos.SetTypeface(font, TypefaceStyle.Normal);
             tvPartager.SetTypeface(font, TypefaceStyle.Normal);

@@ -195,7 +195,6 @@ namespace JalsaVex.Droid.Views
             layoutToShow = FindViewById<LinearLayout>(Resource.Id.ShowLayoutF);
             noResLayout = FindViewById<LinearLayout>(Resource.Id.NoRes);
             spinnerLayout = FindViewById<LinearLayout>(Resource.Id.MarginSpinner);
-            spinnerLayout = FindViewById<LinearLayout>(Resource.Id.MarginSpinner);
 
             nbTotalTextView = FindViewById<TextView>(Resource.Id.nbTotal);
 
