@@ -36,8 +36,6 @@ namespace JalsaVex.Tests
 			map.FilterViewModel.FilterCommand.Execute(null);
 		}
 
-		// --- one test per job ---
-
 		[Fact]
 		public async Task StartLoadsMarkersAroundThePositionAndSavesTheControls()
 		{
@@ -189,8 +187,6 @@ namespace JalsaVex.Tests
 
 			Assert.Equal(new IMvxViewModel[] { tutorial, guide }, Dispatcher.Closed);
 		}
-
-		// --- the rules the jobs rest on ---
 
 		static readonly Position RuleSpot = new Position { Longitude = -30, Latitude = 40 };
 

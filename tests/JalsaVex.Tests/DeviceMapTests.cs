@@ -10,7 +10,7 @@ using Xunit;
 
 namespace JalsaVex.Tests
 {
-	// The map's jobs run from the start on the device, as a person uses the app. A fresh data folder
+	// The map screen runs from the start on the device, as a person uses the app. A fresh data folder
 	// is a first start: the tutorial comes over the map, and "back" closes it.
 	public class DeviceMapTests
 	{
